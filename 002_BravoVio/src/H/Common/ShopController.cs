@@ -1,0 +1,94 @@
+using System;
+using H.Framework;
+using H.Framework.Analytics;
+using H.Framework.Config;
+using H.Framework.PlayerSave;
+using UnityEngine;
+
+namespace H.Common {
+    public class ShopController : MonoBehaviour, IShopController {
+        public void BuyItem(HardCurrencyShopItem item) {
+            HFramework.Economy.BuyHardCurrency(item);
+        }
+
+        /// <summary>
+        /// Only soft currency is handled; any other type throws ArgumentOutOfRangeException.
+        /// </summary>
+        public long GetCurrency(CurrencyType type) {
+            switch (type) {
+                case CurrencyType.Soft:
+                    var gameWallet = HCommon.Save.GetGameWallet();
+                    return gameWallet.GameCurrency;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(type), type, null);
+            }
+        }
+
+        public VanityShop GetVanityShop(string category) {
+            return HFramework.Economy.GetVanityShopLists().Find(x => x.ItemsCategory == category);
+        }
+
+        public bool TryBuyItem(VanityShopItem item, string category) {
+            // An owned item counts as success without calling BuyVanityItem, so it is not bought
+            // twice through this method.
+            return IsItemBought(item, category) || HFramework.Economy.BuyVanityItem(item, category);
+        }
+
+        public bool TryBuyItem(SoftCurrencyShopItem item) {
+            return HFramework.Economy.BuySoftCurrency(item);
+        }
+
+        public bool TryAddCurrency(CurrencyType type, long amount) {
+            return AddCurrency(type, amount);
+        }
+
+        public bool TryRemoveCurrency(CurrencyType type, long amount) {
+            return RemoveCurrency(type, amount);
+        }
+
+        private bool IsItemBought(VanityShopItem itemToBuy, string category) {
+            var gameWallet = HCommon.Save.GetGameWallet();
+            var vanityItems = gameWallet.GetVanityItems(category);
+            // A category with no saved list means nothing in it is owned.
+            if (vanityItems == null)
+                return false;
+
+            foreach (var buyed in vanityItems) {
+                if (buyed == itemToBuy.ID)
+                    return true;
+            }
+
+            return false;
+        }
+
+        private bool AddCurrency(CurrencyType type, long amount) {
+            BaseWallet wallet = GetWalletByType(type);
+            wallet.AddCurrency(amount);
+            return true;
+        }
+
+        private bool RemoveCurrency(CurrencyType type, long amount) {
+            BaseWallet wallet = GetWalletByType(type);
+            // Removal is all-or-nothing. With a balance of 50, removing 80 changes nothing and
+            // returns false; removing 50 leaves 0.
+            if (wallet.currencyAmount >= amount) {
+                wallet.RemoveCurrency(amount);
+                return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Only Soft maps to a wallet; every other type yields null.
+        /// </summary>
+        private BaseWallet GetWalletByType(CurrencyType type) {
+            switch (type) {
+                case CurrencyType.Soft:
+                    var gameWallet = HCommon.Save.GetGameWallet();
+                    return gameWallet;
+            }
+            return null;
+        }
+    }
+}
