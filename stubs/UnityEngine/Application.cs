@@ -1,0 +1,23 @@
+// Stand-in for the engine's Application, RuntimePlatform and SystemInfo: the host sets the platform,
+// the device strings are fixed.
+namespace UnityEngine {
+    public enum RuntimePlatform { LinuxPlayer, Android }
+
+    public static class Application {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        public static event LogCallback logMessageReceived;
+
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+
+        internal static void RaiseLog(string condition, LogType type) {
+            logMessageReceived?.Invoke(condition, string.Empty, type);
+        }
+    }
+
+    public static class SystemInfo {
+        public static string graphicsDeviceVendor => "Stand-in Vendor";
+        public static string graphicsDeviceName => "Stand-in Renderer";
+        public static string graphicsDeviceVersion => "Stand-in 1.0";
+    }
+}
