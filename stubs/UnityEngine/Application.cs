@@ -10,6 +10,9 @@ namespace UnityEngine {
 
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
 
+        /// <summary>Where saves and caches go; the host may point it elsewhere.</summary>
+        public static string persistentDataPath { get; set; } = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "StackEyes");
+
         internal static void RaiseLog(string condition, LogType type) {
             logMessageReceived?.Invoke(condition, string.Empty, type);
         }

@@ -45,7 +45,7 @@ namespace H.Common {
             if (!autoUpdate)
                 return;
 
-            OnSoftCurrencyUpdate(HCommon.Shop.GetSoftCurrency());
+            OnSoftCurrencyUpdate(HCommon.Shop.GetCurrency(CurrencyType.Soft));
             HCommon.Shop.OnSoftCurrencyUpdate += OnSoftCurrencyUpdate;
         }
 

@@ -27,6 +27,24 @@ namespace H.Common {
             HCommon.Save.GetProfile();
         }
 
+        private PlayerProfileSave profile;
+
+        /// <summary>
+        /// The current user's profile, loaded through GetPlayerProfile and kept.
+        /// </summary>
+        public PlayerProfileSave GetProfile() {
+            profile = GetPlayerProfile(SavePathBuilder.BuildPath(HFramework.Auth.CurrentUser.UId));
+            return profile;
+        }
+
+        public GameWalletSave GetGameWallet() {
+            return HFramework.Economy.CurrentGameWallet;
+        }
+
+        public void SaveStatistics(StatisticsSaveData statistics) {
+            HFramework.PlayerSave.SetSave(HInternal.Save.StatisticsPath, statistics);
+        }
+
         /// <summary>
         /// Only a profile that is neither signed in nor named gets a random avatar and nickname. It
         /// is then saved under the current user's path, not under savePath.

@@ -4,9 +4,15 @@ using H.Framework.Analytics;
 using H.Framework.Config;
 using H.Framework.PlayerSave;
 using UnityEngine;
+using UnityEngine.Events;
 
 namespace H.Common {
     public class ShopController : MonoBehaviour, IShopController {
+        /// <summary>
+        /// Receives the new soft balance after each change this controller makes to it.
+        /// </summary>
+        public UnityAction<long> OnSoftCurrencyUpdate { get; set; }
+
         public void BuyItem(HardCurrencyShopItem item) {
             HFramework.Economy.BuyHardCurrency(item);
         }
@@ -64,6 +70,7 @@ namespace H.Common {
         private bool AddCurrency(CurrencyType type, long amount) {
             BaseWallet wallet = GetWalletByType(type);
             wallet.AddCurrency(amount);
+            NotifySoftCurrencyUpdate(type);
             return true;
         }
 
@@ -73,10 +80,16 @@ namespace H.Common {
             // returns false; removing 50 leaves 0.
             if (wallet.currencyAmount >= amount) {
                 wallet.RemoveCurrency(amount);
+                NotifySoftCurrencyUpdate(type);
                 return true;
             }
 
             return false;
+        }
+
+        private void NotifySoftCurrencyUpdate(CurrencyType type) {
+            if (type == CurrencyType.Soft)
+                OnSoftCurrencyUpdate?.Invoke(GetCurrency(type));
         }
 
         /// <summary>

@@ -6,11 +6,8 @@ using UnityEngine;
 namespace H.Common {
     [Serializable]
     public class StatisticsSaveData : AbstractSaveData {
-        /// <summary>
-        /// idType and sessions lack SerializeField, so Unity's serializer skips them.
-        /// </summary>
-        private string idType = string.Empty;
-        private int sessions = 1;
+        [SerializeField] private string idType = string.Empty;
+        [SerializeField] private int sessions = 1;
         [SerializeField] private bool isGame;
         [SerializeField] internal List<StatisticsEventParam> eventParams = new List<StatisticsEventParam>();
 

@@ -1,0 +1,8 @@
+namespace H.Common.Ads {
+    public enum AdType {
+        Death,
+        Restart,
+        Rewarded,
+        Currency
+    }
+}

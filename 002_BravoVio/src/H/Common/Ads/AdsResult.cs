@@ -1,0 +1,6 @@
+namespace H.Common.Ads {
+    public enum AdsResult {
+        Finished,
+        Failed
+    }
+}

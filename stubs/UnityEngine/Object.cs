@@ -1,0 +1,332 @@
+// Stand-in for the engine's object model: Object, GameObject, Component, Behaviour, MonoBehaviour,
+// ScriptableObject and the script attributes. The engine's messages (Awake, OnEnable, Start, ...) are
+// called by name, as the engine does; the frame loop that drives them is in Host.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine {
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SerializeField : Attribute {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public abstract class PropertyAttribute : Attribute {
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public class RequireComponent : Attribute {
+        public readonly Type type;
+
+        public RequireComponent(Type type) {
+            this.type = type;
+        }
+    }
+
+    public class Object {
+        internal bool destroyed;
+
+        public string name { get; set; }
+
+        public static void Destroy(Object obj, float t = 0) {
+            if (!IsNull(obj))
+                Host.ScheduleDestroy(obj, t);
+        }
+
+        public static void DontDestroyOnLoad(Object target) {
+            var go = target as GameObject ?? (target as Component)?.gameObject;
+            go.keptOnLoad = true;
+        }
+
+        internal static bool IsNull(Object obj) {
+            return ReferenceEquals(obj, null) || obj.destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b) {
+            if (IsNull(a) || IsNull(b))
+                return IsNull(a) && IsNull(b);
+            return ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b) {
+            return !(a == b);
+        }
+
+        public static implicit operator bool(Object obj) {
+            return !IsNull(obj);
+        }
+
+        public override bool Equals(object other) {
+            return other is Object o ? this == o : other == null && IsNull(this);
+        }
+
+        public override int GetHashCode() {
+            return base.GetHashCode();
+        }
+
+        public override string ToString() {
+            return name;
+        }
+
+        internal virtual void DestroyNow() {
+            destroyed = true;
+        }
+    }
+
+    public class ScriptableObject : Object {
+        public static T CreateInstance<T>() where T : ScriptableObject {
+            return (T)CreateInstance(typeof(T));
+        }
+
+        public static ScriptableObject CreateInstance(Type type) {
+            var instance = (ScriptableObject)Activator.CreateInstance(type, true);
+            instance.name = type.Name;
+            Host.SendMessage(instance, "Awake");
+            Host.SendMessage(instance, "OnEnable");
+            return instance;
+        }
+    }
+
+    public sealed class GameObject : Object {
+        internal readonly List<Component> components = new List<Component>();
+        internal bool keptOnLoad;
+        private bool isActiveSelf = true;
+
+        public GameObject() : this("New Game Object") {
+        }
+
+        public GameObject(string name) {
+            this.name = name;
+            transform = AddComponent<Transform>();
+            Host.objects.Add(this);
+        }
+
+        public Transform transform { get; }
+        public GameObject gameObject => this;
+        public bool activeSelf => isActiveSelf;
+        public bool activeInHierarchy => isActiveSelf && (transform?.parent == null || transform.parent.gameObject.activeInHierarchy);
+
+        public T AddComponent<T>() where T : Component {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type) {
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true)) {
+                if (GetComponent(required.type) == null)
+                    AddComponent(required.type);
+            }
+            var component = (Component)Activator.CreateInstance(type, true);
+            component.gameObject = this;
+            component.name = name;
+            components.Add(component);
+            if (activeInHierarchy)
+                component.Activate();
+            return component;
+        }
+
+        public T GetComponent<T>() {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public Component GetComponent(Type type) {
+            return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
+        }
+
+        public T[] GetComponents<T>() {
+            return components.Where(c => c is T && !c.destroyed).Cast<T>().ToArray();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
+            var found = new List<T>();
+            foreach (var go in transform.Hierarchy()) {
+                if (includeInactive || go.activeInHierarchy)
+                    found.AddRange(go.GetComponents<T>());
+            }
+            return found.ToArray();
+        }
+
+        public T GetComponentInChildren<T>() {
+            return GetComponentsInChildren<T>().FirstOrDefault();
+        }
+
+        public void SetActive(bool value) {
+            if (value == isActiveSelf)
+                return;
+            var wasActive = transform.Hierarchy().ToDictionary(go => go, go => go.activeInHierarchy);
+            isActiveSelf = value;
+            foreach (var pair in wasActive) {
+                if (pair.Key.activeInHierarchy == pair.Value)
+                    continue;
+                foreach (var component in pair.Key.components.ToList()) {
+                    if (value)
+                        component.Activate();
+                    else
+                        component.Deactivate();
+                }
+            }
+        }
+
+        internal override void DestroyNow() {
+            if (destroyed)
+                return;
+            foreach (var child in transform.children.ToList())
+                child.gameObject.DestroyNow();
+            foreach (var component in components.ToList())
+                component.DestroyNow();
+            transform.SetParent(null);
+            Host.objects.Remove(this);
+            base.DestroyNow();
+        }
+    }
+
+    public class Component : Object {
+        public GameObject gameObject { get; internal set; }
+        public Transform transform => gameObject.transform;
+
+        public T GetComponent<T>() {
+            return gameObject.GetComponent<T>();
+        }
+
+        public T[] GetComponents<T>() {
+            return gameObject.GetComponents<T>();
+        }
+
+        public T GetComponentInChildren<T>() {
+            return gameObject.GetComponentInChildren<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
+            return gameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        internal virtual void Activate() {
+        }
+
+        internal virtual void Deactivate() {
+        }
+
+        internal override void DestroyNow() {
+            if (destroyed)
+                return;
+            if (gameObject.activeInHierarchy)
+                Deactivate();
+            gameObject.components.Remove(this);
+            base.DestroyNow();
+        }
+    }
+
+    public class Behaviour : Component {
+        private bool enabledSelf = true;
+        internal bool awoken;
+        internal bool started;
+        internal bool isEnabledNow;
+
+        public bool enabled {
+            get { return enabledSelf; }
+            set {
+                enabledSelf = value;
+                if (gameObject.activeInHierarchy) {
+                    if (value)
+                        Activate();
+                    else
+                        Disable();
+                }
+            }
+        }
+
+        public bool isActiveAndEnabled => isEnabledNow;
+
+        internal override void Activate() {
+            if (!awoken) {
+                awoken = true;
+                Host.SendMessage(this, "Awake");
+            }
+            if (enabledSelf && !isEnabledNow && !destroyed) {
+                isEnabledNow = true;
+                Host.SendMessage(this, "OnEnable");
+            }
+        }
+
+        internal override void Deactivate() {
+            Disable();
+        }
+
+        private void Disable() {
+            if (!isEnabledNow)
+                return;
+            isEnabledNow = false;
+            Host.StopCoroutines(this);
+            Host.SendMessage(this, "OnDisable");
+        }
+
+        internal override void DestroyNow() {
+            if (destroyed)
+                return;
+            base.DestroyNow();
+            if (awoken)
+                Host.SendMessage(this, "OnDestroy");
+        }
+    }
+
+    public class MonoBehaviour : Behaviour {
+        public Coroutine StartCoroutine(IEnumerator routine) {
+            return Host.StartCoroutine(this, routine);
+        }
+
+        public void StopCoroutine(Coroutine routine) {
+            routine?.Stop();
+        }
+
+        public void StopAllCoroutines() {
+            Host.StopCoroutines(this);
+        }
+
+        public void Invoke(string methodName, float time) {
+            Host.Schedule(time, () => {
+                if (!destroyed)
+                    Host.SendMessage(this, methodName);
+            });
+        }
+    }
+
+    public sealed class Coroutine {
+        internal readonly MonoBehaviour owner;
+        internal readonly Stack<IEnumerator> routines = new Stack<IEnumerator>();
+        internal object waitFor;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
+            this.owner = owner;
+            routines.Push(routine);
+        }
+
+        internal void Stop() {
+            done = true;
+        }
+    }
+
+    public class YieldInstruction {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds) {
+            this.seconds = seconds;
+        }
+    }
+
+    public abstract class CustomYieldInstruction : IEnumerator {
+        public abstract bool keepWaiting { get; }
+        public object Current => null;
+
+        public bool MoveNext() {
+            return keepWaiting;
+        }
+
+        public void Reset() {
+        }
+    }
+}
