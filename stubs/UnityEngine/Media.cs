@@ -87,12 +87,10 @@ namespace UnityEngine {
         public float pitch { get; set; } = 1;
         public bool isPlaying => playing.Contains(this);
 
-        static AudioSource() {
-            Host.FrameDone += () => {
-                foreach (var source in playing)
-                    Played?.Invoke(source);
-                playing.Clear();
-            };
+        internal static void ReportPlayed() {
+            foreach (var source in playing)
+                Played?.Invoke(source);
+            playing.Clear();
         }
 
         public void Play() {

@@ -40,6 +40,85 @@ namespace UnityEngine {
             go.keptOnLoad = true;
         }
 
+        /// <summary>
+        /// Clones the object, its children and their serialized fields; references into the
+        /// original point into the clone. The clone wakes once it is placed under the parent.
+        /// </summary>
+        public static T Instantiate<T>(T original, Transform parent) where T : Object {
+            var template = original as GameObject ?? ((Component)(object)original).gameObject;
+            var clones = new Dictionary<Object, Object>();
+            var root = CloneHierarchy(template, clones);
+            foreach (var pair in clones.Where(p => p.Key is Component && !(p.Key is Transform)))
+                CopyFields(pair.Key, pair.Value, pair.Key.GetType(), clones);
+            root.transform.SetParent(parent, false);
+            foreach (var go in root.transform.Hierarchy().Where(go => go.activeInHierarchy)) {
+                foreach (var component in go.components.ToList())
+                    component.Activate();
+            }
+            return (T)clones[original];
+        }
+
+        private static GameObject CloneHierarchy(GameObject template, Dictionary<Object, Object> clones) {
+            var clone = new GameObject(template.name + (template.transform.parent == null ? "(Clone)" : ""));
+            clone.SetActive(false);
+            clone.layer = template.layer;
+            clone.transform.localPosition = template.transform.localPosition;
+            clone.transform.localRotation = template.transform.localRotation;
+            clone.transform.localScale = template.transform.localScale;
+            clones[template] = clone;
+            clones[template.transform] = clone.transform;
+            foreach (var component in template.components.Where(c => !(c is Transform))) {
+                var copy = (Component)Activator.CreateInstance(component.GetType(), true);
+                copy.gameObject = clone;
+                copy.name = clone.name;
+                if (component is Behaviour behaviour)
+                    ((Behaviour)copy).enabledSelf = behaviour.enabled;
+                clone.components.Add(copy);
+                clones[component] = copy;
+            }
+            foreach (var child in template.transform.children)
+                CloneHierarchy(child.gameObject, clones).transform.SetParent(clone.transform, false);
+            clone.isActiveSelfValue = template.activeSelf;
+            return clone;
+        }
+
+        /// <summary>The engine's own components keep all their state; scripts keep their serialized fields.</summary>
+        private static void CopyFields(object from, object to, Type type, Dictionary<Object, Object> clones) {
+            bool engineType = type.Assembly == typeof(Object).Assembly;
+            for (; type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component) && type != typeof(object); type = type.BaseType) {
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+                    bool serialized = (field.IsPublic || field.IsDefined(typeof(SerializeField))) && !field.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(field.FieldType);
+                    if (engineType || serialized)
+                        field.SetValue(to, CloneValue(field.GetValue(from), clones));
+                }
+            }
+        }
+
+        private static object CloneValue(object value, Dictionary<Object, Object> clones) {
+            switch (value) {
+                case null:
+                    return null;
+                case Object obj:
+                    return clones.TryGetValue(obj, out var clone) ? clone : obj;
+                case Array array:
+                    var copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
+                    for (int i = 0; i < array.Length; i++)
+                        copy.SetValue(CloneValue(array.GetValue(i), clones), i);
+                    return copy;
+                case IList list:
+                    var newList = (IList)Activator.CreateInstance(list.GetType());
+                    foreach (var item in list)
+                        newList.Add(CloneValue(item, clones));
+                    return newList;
+            }
+            var type = value.GetType();
+            if (type.IsPrimitive || type.IsEnum || value is string || !type.IsDefined(typeof(SerializableAttribute)) || type.IsValueType && type.Namespace == "UnityEngine")
+                return value;
+            var instance = Activator.CreateInstance(type, true);
+            CopyFields(value, instance, type, clones);
+            return instance;
+        }
+
         internal static bool IsNull(Object obj) {
             return ReferenceEquals(obj, null) || obj.destroyed;
         }
@@ -92,7 +171,8 @@ namespace UnityEngine {
     public sealed class GameObject : Object {
         internal readonly List<Component> components = new List<Component>();
         internal bool keptOnLoad;
-        private bool isActiveSelf = true;
+        internal bool isPrefab;
+        internal bool isActiveSelfValue = true;
 
         public GameObject() : this("New Game Object") {
         }
@@ -105,8 +185,9 @@ namespace UnityEngine {
 
         public Transform transform { get; }
         public GameObject gameObject => this;
-        public bool activeSelf => isActiveSelf;
-        public bool activeInHierarchy => isActiveSelf && (transform?.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeSelf => isActiveSelfValue;
+        public int layer { get; set; }
+        public bool activeInHierarchy => isActiveSelfValue && !isPrefab && (transform?.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public T AddComponent<T>() where T : Component {
             return (T)AddComponent(typeof(T));
@@ -152,10 +233,10 @@ namespace UnityEngine {
         }
 
         public void SetActive(bool value) {
-            if (value == isActiveSelf)
+            if (value == isActiveSelfValue)
                 return;
             var wasActive = transform.Hierarchy().ToDictionary(go => go, go => go.activeInHierarchy);
-            isActiveSelf = value;
+            isActiveSelfValue = value;
             foreach (var pair in wasActive) {
                 if (pair.Key.activeInHierarchy == pair.Value)
                     continue;
@@ -218,7 +299,7 @@ namespace UnityEngine {
     }
 
     public class Behaviour : Component {
-        private bool enabledSelf = true;
+        internal bool enabledSelf = true;
         internal bool awoken;
         internal bool started;
         internal bool isEnabledNow;

@@ -1,6 +1,7 @@
 using System.Collections;
 using UnityEngine;
 using System.Collections.Generic;
+using BravoVio.StackEyes.Gameplay.Common;
 
 /// <summary>
 /// Class represent the container, which creates only special amount of objects and reusee it.

@@ -1,0 +1,7 @@
+namespace BravoVio.StackEyes.Gameplay.Common
+{
+    public interface IResettable
+    {
+        void Reset();
+    }
+}
