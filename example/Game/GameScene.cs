@@ -1,10 +1,12 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.BravoVio.StackEyes.Scripts.Gameplay.Game.Common;
 using BravoVio.StackEyes.Common;
 using BravoVio.StackEyes.Gameplay;
-using BravoVio.StackEyes.Gameplay.Common;
 using BravoVio.StackEyes.Gameplay.Common.Math;
+using BravoVio.StackEyes.Gameplay.Controllers;
+using BravoVio.StackEyes.Gameplay.Effects;
 using BravoVio.StackEyes.Gameplay.Game.Common;
 using BravoVio.StackEyes.Gameplay.Game.Player;
 using BravoVio.StackEyes.Gameplay.Game.Stack;
@@ -13,6 +15,7 @@ using BravoVio.StackEyes.Gameplay.Game.Stack.Obstacles;
 using BravoVio.StackEyes.Gameplay.Game.Stack.Scalers;
 using BravoVio.StackEyes.Gameplay.Game.Stack.Spawners;
 using BravoVio.StackEyes.Gameplay.Input;
+using BravoVio.StackEyes.Gameplay.Sound;
 using UnityEngine;
 
 namespace StackEyes.Example {
@@ -36,6 +39,12 @@ namespace StackEyes.Example {
         public ListStoneContainer Stones;
         public PooledObjectContainer Balls;
         public PooledObjectContainer Coins;
+        public ScoreController Score;
+        public GameplayController Gameplay;
+        public SoundController Sound;
+        public FireworksLauncher PerfectFireworks;
+        public FireworksLauncher ExtraFireworks;
+        public FireworksLauncher HighscoreFireworks;
 
         public static Sprite BlankSprite(string name) {
             var sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), new Vector2(0.5f, 0.5f));
@@ -99,6 +108,20 @@ namespace StackEyes.Example {
             return Child(name).AddComponent<T>().Set("spawner", config);
         }
 
+        private FireworksLauncher Fireworks(string name) {
+            var effect = Child(name + "Effect");
+            effect.SetActive(false);
+            return Child(name).AddComponent<FireworksLauncher>().Set("effect", effect);
+        }
+
+        /// <summary>One entry a sound type: three blank clips named after it, three pitches.</summary>
+        private static List<SoundData> Sounds() {
+            return Enum.GetValues(typeof(SoundData.SoundTypeEnum)).Cast<SoundData.SoundTypeEnum>().Select(type => new SoundData()
+                .Set("type", type)
+                .Set("clips", Enumerable.Range(0, 3).Select(i => new AudioClip { name = type + "_" + i }).ToArray())
+                .Set("pitches", new[] { 1f, 1.1f, 1.2f })).ToList();
+        }
+
         public static GameScene Build() {
             var scene = new GameScene { Root = new GameObject("Game") };
             scene.Root.SetActive(false);
@@ -116,6 +139,7 @@ namespace StackEyes.Example {
             var player = Child("Player", new Vector3(0, 0.5f, 0));
             player.AddComponent<BoxCollider2D>();
             player.AddComponent<Animator>();
+            //the player's checker hears each contact before the ground checker added after it
             var checker = player.AddComponent<CollisionChecker>();
             Player = player.AddComponent<PlayerController>();
             player.GetComponent<Rigidbody2D>().constraints = RigidbodyConstraints2D.FreezePositionX | RigidbodyConstraints2D.FreezeRotation;
@@ -138,11 +162,11 @@ namespace StackEyes.Example {
             StackUp.Set("centerX", 0f).Set("maxOffset", 0.6f).Set("perfectOffset", 0.15f).Set("playerController", Player);
             JumpOver.Set("jumpOverPointX", 0.5f).Set("spawnController", Spawn);
 
-            Jump.Set("minFreeFallHoldDuration", 0.2f).Set("maxStrongFallHoldDuration", 0.15f).Set("jumpVelocity", 8f)
-                .Set("extraJumpVelocity", Line(12, 16, 10)).Set("flyVelocity", 2f).Set("minFlyAllowedVelocity", 1f)
+            Jump.Set("minFreeFallHoldDuration", 0.2f).Set("maxStrongFallHoldDuration", 0.15f).Set("jumpVelocity", 6f)
+                .Set("extraJumpVelocity", Line(9, 12, 10)).Set("flyVelocity", 2f).Set("minFlyAllowedVelocity", 1f)
                 .Set("maxFlyDuration", 0.5f).Set("minFreeFallVelocity", -2f).Set("maxFreeFallVelocity", 0f)
                 .Set("simpleFallMultiplayer", 1.5f).Set("softFallMultiplayer", 0.5f).Set("strongFallMultiplayer", 3f)
-                .Set("input", Input).Set("groundChecker", checker).Set("stackController", Stack);
+                .Set("input", Input).Set("groundChecker", player.AddComponent<CollisionChecker>()).Set("stackController", Stack);
 
             var provider = Child("Sprites").AddComponent<SpriteCollectionProvider>();
             provider.Set("collections", Enumerable.Range(0, 2).Select(c => new SpriteCollection {
@@ -169,12 +193,12 @@ namespace StackEyes.Example {
             var scaler = Child("Scaler").AddComponent<ItemScaler>().Set("scale", new FloatRange(1, 1));
             var stoneGroup = Spawner<SimpleGroupSpawner>("StoneSpawner", Config(Stones, noExtraHeight).Set("itemScaler", scaler))
                 .Set("spawnInterval", Curve((0, 0))).Set("spawnProbability", Curve((0, 1)));
-            var ballGroup = Spawner<SimpleGroupSpawner>("BallSpawner", Config(Balls, Range(0, 1)))
-                .Set("spawnInterval", Curve((0, 2))).Set("spawnProbability", Curve((0, 0), (10, 1)));
+            var ballGroup = Spawner<SimpleGroupSpawner>("BallSpawner", Config(Balls, Range(0, 0.3f)))
+                .Set("spawnInterval", Curve((0, 2))).Set("spawnProbability", Curve((0, 0), (3, 1)));
             ObjectSpawner = Child("ObjectSpawner").AddComponent<UniformGroupSpawner>()
                 .Set("spawners", new GroupSpawner[] { stoneGroup, ballGroup })
                 .Set("spawnInterval", Curve((0, 0))).Set("spawnProbability", Curve((0, 1)));
-            Spawn.Set("centerX", 0f).Set("leftBound", Line(-3, -4, 20)).Set("rightBound", Line(3, 4, 20))
+            Spawn.Set("centerX", 0f).Set("leftBound", Line(-4, -5, 20)).Set("rightBound", Line(4, 5, 20))
                 .Set("numOfExtraStones", 3).Set("numOfStandardStones", 2).Set("extraStoneSpawnInterval", 0.5f)
                 .Set("objectSpawner", ObjectSpawner)
                 .Set("startSpawner", Spawner<SimpleSpawner>("StartSpawner", Config(startStones, noExtraHeight)))
@@ -182,6 +206,24 @@ namespace StackEyes.Example {
                 .Set("extraSpawner", Spawner<ExtraSpawner>("ExtraSpawner", Config(Stones, noExtraHeight)))
                 .Set("heightController", Height).Set("depthController", Depth).Set("playerController", Player)
                 .Set("stackController", Stack).Set("jumpController", Jump);
+
+            Score = stack.AddComponent<ScoreController>().Set("jumpOverController", JumpOver);
+            PerfectFireworks = Fireworks("PerfectFireworks");
+            ExtraFireworks = Fireworks("ExtraFireworks");
+            HighscoreFireworks = Fireworks("HighscoreFireworks");
+            Gameplay = Child("Gameplay").AddComponent<GameplayController>()
+                .Set("coinChance", 0.5f).Set("coinOffset", new Vector3(0, 0.6f, 0)).Set("coinContainer", Coins)
+                .Set("stackController", Stack).Set("heightController", Height).Set("stackUpController", StackUp)
+                .Set("spawnController", Spawn).Set("scoreController", Score).Set("playerController", Player)
+                .Set("jumpController", Jump).Set("perfectFireworksLauncher", PerfectFireworks)
+                .Set("extraFireworksLauncher", ExtraFireworks).Set("highscoreFireworksLauncher", HighscoreFireworks);
+            var sounds = Child("Sounds");
+            Sound = sounds.AddComponent<SoundController>().Set("sofyFlyDelay", 0.1f)
+                .Set("soundPlayer", sounds.AddComponent<SoundPlayer>().Set("sounds", Sounds()))
+                .Set("gameplayController", Gameplay).Set("playerController", Player).Set("jumpController", Jump)
+                .Set("scoreController", Score).Set("groundCollisionChecker", ground.gameObject.AddComponent<CollisionChecker>())
+                .Set("perfectFireworksLauncher", PerfectFireworks).Set("extraFireworksLauncher", ExtraFireworks)
+                .Set("highscoreFireworksLauncher", HighscoreFireworks);
         }
     }
 }

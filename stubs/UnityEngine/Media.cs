@@ -44,10 +44,9 @@ namespace UnityEngine {
     public class Sprite : Object {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture.name };
+            return new Sprite { texture = texture, rect = rect, name = texture.name };
         }
     }
 
@@ -61,7 +60,6 @@ namespace UnityEngine {
         }
 
         public override bool keepWaiting => !download.IsCompleted;
-        public bool isDone => download.IsCompleted;
         public string error => download.IsFaulted ? download.Exception.InnerException.Message : null;
         public byte[] bytes => download.IsCompletedSuccessfully ? download.Result : null;
 

@@ -228,10 +228,6 @@ namespace UnityEngine {
             return found.ToArray();
         }
 
-        public T GetComponentInChildren<T>() {
-            return GetComponentsInChildren<T>().FirstOrDefault();
-        }
-
         public void SetActive(bool value) {
             if (value == isActiveSelfValue)
                 return;
@@ -272,10 +268,6 @@ namespace UnityEngine {
 
         public T[] GetComponents<T>() {
             return gameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>() {
-            return gameObject.GetComponentInChildren<T>();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
@@ -356,19 +348,8 @@ namespace UnityEngine {
             return Host.StartCoroutine(this, routine);
         }
 
-        public void StopCoroutine(Coroutine routine) {
-            routine?.Stop();
-        }
-
         public void StopAllCoroutines() {
             Host.StopCoroutines(this);
-        }
-
-        public void Invoke(string methodName, float time) {
-            Host.Schedule(time, () => {
-                if (!destroyed)
-                    Host.SendMessage(this, methodName);
-            });
         }
     }
 
@@ -388,10 +369,7 @@ namespace UnityEngine {
         }
     }
 
-    public class YieldInstruction {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction {
+    public sealed class WaitForSeconds {
         internal readonly float seconds;
 
         public WaitForSeconds(float seconds) {

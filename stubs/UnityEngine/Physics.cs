@@ -13,7 +13,6 @@ namespace UnityEngine {
         None = 0,
         FreezePositionX = 1,
         FreezePositionY = 2,
-        FreezePosition = 3,
         FreezeRotation = 4,
         FreezeAll = 7
     }
@@ -78,13 +77,9 @@ namespace UnityEngine {
         public float radius { get; set; } = 0.5f;
     }
 
-    /// <summary>A contact seen from one side: collider is the other object's, otherCollider this one's.</summary>
+    /// <summary>A contact seen from one side: collider is the other object's.</summary>
     public class Collision2D {
         public Collider2D collider { get; internal set; }
-        public Collider2D otherCollider { get; internal set; }
-        public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
-        public Rigidbody2D rigidbody => collider.attachedRigidbody;
     }
 
     public static class LayerMask {

@@ -24,10 +24,6 @@ namespace UnityEngine {
             set { localRotation = parent == null ? value : Quaternion.Inverse(parent.rotation) * value; }
         }
 
-        public Transform GetChild(int index) {
-            return children[index];
-        }
-
         public void SetParent(Transform newParent, bool worldPositionStays = true) {
             var worldPosition = position;
             var worldRotation = rotation;

@@ -37,6 +37,8 @@ namespace BravoVio.StackEyes.Gameplay.Sound {
             gameplayController.OnPerfectStackUp += ProcessPerfectStackUp;
             gameplayController.OnExtraStackUp += ProcessExtraStackUp;
             gameplayController.OnObstacleHit += ProcessObstacleHit;
+            gameplayController.OnSpikyStoneHit += ProcessSpikyStoneHit;
+            gameplayController.OnBallHit += ProcessBallHit;
             gameplayController.OnFragileCrash += ProcessFragileCrash;
             gameplayController.OnCurrencyCollected += ProcessCurrencyCollected;
             scoreController.OnScoreUpdated += ProcessScoreIncreased;
