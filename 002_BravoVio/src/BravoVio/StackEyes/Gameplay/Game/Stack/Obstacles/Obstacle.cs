@@ -31,7 +31,7 @@ namespace BravoVio.StackEyes.Gameplay.Game.Stack.Obstacles
             get { return dead; }
         }
 
-        protected virtual void Awake()
+        private void Awake()
         {
             body = GetComponent<Rigidbody2D>();
             bodyType = body.bodyType;
