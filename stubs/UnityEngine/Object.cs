@@ -174,9 +174,6 @@ namespace UnityEngine {
         internal bool isPrefab;
         internal bool isActiveSelfValue = true;
 
-        public GameObject() : this("New Game Object") {
-        }
-
         public GameObject(string name) {
             this.name = name;
             transform = AddComponent<Transform>();

@@ -50,9 +50,9 @@ static void new_id(char *id) {
 }
 
 static char *duplicate(const char *text) {
-    char *copy = malloc(strlen(text) + 1);
-    strcpy(copy, text);
-    return copy;
+    char *result = malloc(strlen(text) + 1);
+    strcpy(result, text);
+    return result;
 }
 
 /* Writes text as a quoted JSON string. */
