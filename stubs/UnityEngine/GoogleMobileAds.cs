@@ -24,57 +24,56 @@ namespace GoogleMobileAds.Api {
         public double Amount = 1;
     }
 
-    public class InterstitialAd {
+    /// <summary>What both ad kinds share: a loaded ad shows once, then must be loaded again.</summary>
+    public abstract class LoadableAd {
         private bool loaded;
 
+        public event EventHandler<EventArgs> OnAdOpening;
+        public event EventHandler<EventArgs> OnAdClosed;
+
+        protected void Load() {
+            loaded = true;
+        }
+
+        public bool IsLoaded() {
+            return loaded;
+        }
+
+        public void Show() {
+            if (!loaded)
+                return;
+            loaded = false;
+            OnAdOpening?.Invoke(this, EventArgs.Empty);
+            OnShown();
+            OnAdClosed?.Invoke(this, EventArgs.Empty);
+        }
+
+        protected virtual void OnShown() {
+        }
+    }
+
+    public class InterstitialAd : LoadableAd {
         public InterstitialAd(string adUnitId) {
             AdUnitId = adUnitId;
         }
 
         public string AdUnitId { get; }
-        public event EventHandler<EventArgs> OnAdOpening;
-        public event EventHandler<EventArgs> OnAdClosed;
 
         public void LoadAd(AdRequest request) {
-            loaded = true;
-        }
-
-        public bool IsLoaded() {
-            return loaded;
-        }
-
-        public void Show() {
-            if (!loaded)
-                return;
-            loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
+            Load();
         }
     }
 
-    public class RewardBasedVideoAd {
-        private bool loaded;
-
+    public class RewardBasedVideoAd : LoadableAd {
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<Reward> OnAdRewarded;
-        public event EventHandler<EventArgs> OnAdClosed;
 
         public void LoadAd(AdRequest request, string adUnitId) {
-            loaded = true;
+            Load();
         }
 
-        public bool IsLoaded() {
-            return loaded;
-        }
-
-        public void Show() {
-            if (!loaded)
-                return;
-            loaded = false;
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
+        protected override void OnShown() {
             OnAdRewarded?.Invoke(this, new Reward());
-            OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }
 }
