@@ -1,12 +1,13 @@
 // Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON): a sign-in service, so no network.
-// The host sets the device's account in FB.User; Graph requests are answered from it at once.
+// The host sets the device's account in FB.User; Graph requests are answered from it
+// in a later frame of the host's loop, as a network answer comes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 
 namespace Facebook.Unity {
-    public enum HttpMethod { GET, POST, DELETE }
+    public enum HttpMethod { GET }
 
     public delegate void FacebookDelegate<T>(T result);
 
@@ -29,6 +30,7 @@ namespace Facebook.Unity {
         /// <summary>The account on the device, set by the host; null when there is none.</summary>
         public static FacebookUser User { get; set; }
         public static bool IsLoggedIn { get; private set; }
+        private const float ResponseDelay = 0.1f;
 
         public static bool LogIn() {
             IsLoggedIn = User != null;
@@ -39,7 +41,7 @@ namespace Facebook.Unity {
             IsLoggedIn = false;
         }
 
-        /// <summary>Answers "/me?fields=..." with the requested fields of the signed-in user, as Graph JSON.</summary>
+        /// <summary>Answers "/me?fields=..." with the requested fields of the signed-in user, as Graph JSON, a moment later.</summary>
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback) {
             var answer = new Dictionary<string, object>();
             if (!IsLoggedIn) {
@@ -56,7 +58,8 @@ namespace Facebook.Unity {
                         answer["age_range"] = new { min = User.AgeMin };
                 }
             }
-            callback(new GraphResult { RawResult = JsonSerializer.Serialize(answer) });
+            var result = new GraphResult { RawResult = JsonSerializer.Serialize(answer) };
+            UnityEngine.Host.Schedule(ResponseDelay, () => callback(result));
         }
     }
 

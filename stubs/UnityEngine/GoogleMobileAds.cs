@@ -20,8 +20,6 @@ namespace GoogleMobileAds.Api {
     }
 
     public class Reward : EventArgs {
-        public string Type = "coins";
-        public double Amount = 1;
     }
 
     /// <summary>What both ad kinds share: a loaded ad shows once, then must be loaded again.</summary>

@@ -102,6 +102,8 @@ namespace StackEyes.Tests {
             config.EconomyConfig.VanityShops.Add(new VanityShop { ItemsCategory = "hats", Items = { hat } });
             StartApp();
             HCommon.Shop.TryAddCurrency(CurrencyType.Soft, 40);
+            var balances = new List<long>();
+            HCommon.Shop.OnSoftCurrencyUpdate += balances.Add;
 
             var shop = HCommon.Shop.GetVanityShop("hats");
             Assert.True(HCommon.Shop.TryBuyItem(shop.Items[0], "hats"));
@@ -110,6 +112,7 @@ namespace StackEyes.Tests {
             Assert.Equal(new[] { "hat" }, HCommon.Save.GetGameWallet().GetVanityItems("hats"));
             Assert.False(HCommon.Shop.TryBuyItem(new VanityShopItem { ID = "cap", Price = 11 }, "hats"));
             Assert.Equal(10, HCommon.Shop.GetCurrency(CurrencyType.Soft));
+            Assert.Equal(new long[] { 10 }, balances);
         }
 
         [Fact]
@@ -176,6 +179,7 @@ namespace StackEyes.Tests {
         public void FacebookSignInFetchesTheProfileAndSendsTheAgeRange(int ageMin, string ageRange) {
             string events = Path.GetTempFileName();
             setenv("HBI_EVENTS_PATH", events, 1);
+            HFramework.Auth.SignInFBHandler = null;
             FB.User = new FacebookUser { Id = "fb" + ageMin, Name = "Ada", PictureUrl = "http://127.0.0.1/ada.png", AgeMin = ageMin };
             StartApp();
             var social = HCommon.Social;
@@ -188,6 +192,14 @@ namespace StackEyes.Tests {
             social.OnSignOut += () => signedOut = true;
 
             social.LogInFacebook();
+            Host.Frames(10);
+            Assert.Contains("[AppsFlyer] fb_connect_age_range age_range=" + ageRange + ", id_type=facebook_id", logs);
+            Assert.Contains("[Firebase] fb_connect_age_range age_range=" + ageRange + ", id_type=facebook_id", logs);
+            var sent = JsonDocument.Parse(File.ReadAllLines(events).Last()).RootElement.GetProperty("params");
+            Assert.Equal(ageRange, sent.GetProperty("age_range").GetString());
+            Assert.Equal("fb_connect_age_range", sent.GetProperty("event_name").GetString());
+            Assert.Equal("facebook_id", sent.GetProperty("id_type").GetString());
+            File.Delete(events);
             social.LogOutFacebook();
             social.LogInFacebook();
 
@@ -196,13 +208,6 @@ namespace StackEyes.Tests {
             Assert.Equal(new[] { true, false }, completed);
             Assert.True(signedOut);
             Assert.Equal(AnalyticsConst.VALUE_FACEBOOK_ID, H.Internal.HInternal.Save.GetProfileStatisticsSave().IDType);
-            Assert.Contains("[AppsFlyer] fb_connect_age_range age_range=" + ageRange + ", id_type=facebook_id", logs);
-            Assert.Contains("[Firebase] fb_connect_age_range age_range=" + ageRange + ", id_type=facebook_id", logs);
-            var sent = JsonDocument.Parse(File.ReadAllLines(events).Last()).RootElement.GetProperty("params");
-            Assert.Equal(ageRange, sent.GetProperty("age_range").GetString());
-            Assert.Equal("fb_connect_age_range", sent.GetProperty("event_name").GetString());
-            Assert.Equal("facebook_id", sent.GetProperty("id_type").GetString());
-            File.Delete(events);
         }
 
         [Fact]

@@ -27,14 +27,11 @@ namespace H.Common {
             HCommon.Save.GetProfile();
         }
 
-        private PlayerProfileSave profile;
-
         /// <summary>
-        /// The current user's profile, loaded through GetPlayerProfile and kept.
+        /// The current user's profile, loaded through GetPlayerProfile.
         /// </summary>
         public PlayerProfileSave GetProfile() {
-            profile = GetPlayerProfile(SavePathBuilder.BuildPath(HFramework.Auth.CurrentUser.UId));
-            return profile;
+            return GetPlayerProfile(SavePathBuilder.BuildPath(HFramework.Auth.CurrentUser.UId));
         }
 
         public GameWalletSave GetGameWallet() {

@@ -37,7 +37,12 @@ namespace H.Common {
         public bool TryBuyItem(VanityShopItem item, string category) {
             // An owned item counts as success without calling BuyVanityItem, so it is not bought
             // twice through this method.
-            return IsItemBought(item, category) || HFramework.Economy.BuyVanityItem(item, category);
+            if (IsItemBought(item, category))
+                return true;
+            bool bought = HFramework.Economy.BuyVanityItem(item, category);
+            if (bought)
+                NotifySoftCurrencyUpdate(CurrencyType.Soft);
+            return bought;
         }
 
         public bool TryBuyItem(SoftCurrencyShopItem item) {
