@@ -140,7 +140,9 @@ namespace StackEyes.Tests {
             Assert.Equal(new[] { 2, 1 }, new[] { scene.Score.Score, reached });
             Assert.True(((GameObject)Field(scene.HighscoreFireworks, "effect")).activeSelf);
 
-            scene.Score.Reset();
+            HFramework.Scenes.LoadScene("Game");
+            Host.Frame();
+            scene.Score.OnHighScoreReached += () => reached++;
             scene.JumpOver.OnJumpedOver();
             scene.JumpOver.OnJumpedOver();
             Assert.Equal(1, reached);
@@ -180,6 +182,7 @@ namespace StackEyes.Tests {
             Assert.Equal(0.5f, scene.Height.Height, 3);
             Assert.Single(created);
             Assert.Equal(2, scene.Score.Score);
+            Assert.Equal(1, scene.Score.Multiplier);
             Assert.False(top.Dead);
         }
 
@@ -197,10 +200,14 @@ namespace StackEyes.Tests {
             var obstacle = piece == "Ball" ? scene.Balls.Create(0) : Enumerable.Range(0, 30).Select(scene.Stones.Create).First(s => s.name.StartsWith(piece + "("));
             obstacle.SetActive(true);
             obstacle.transform.position = new Vector3(0.5f, 0.5f, 0);
+            int spawned = 0;
+            scene.Spawn.OnStoneCreated += _ => spawned++;
+            scene.Spawn.OnObstacleCreated += _ => spawned++;
 
             Host.Contact(PlayerCollider, obstacle.GetComponent<Collider2D>());
 
             Assert.Equal(new[] { hit }, named);
+            Assert.Equal(dies ? 0 : 1, spawned);
             Assert.Equal(dies, scene.Player.Dead);
         }
 

@@ -147,12 +147,14 @@ namespace BravoVio.StackEyes.Gameplay.Controllers
         private void ProcessStackedUpWrong(Stone stone)
         {
             heightController.UpdateToActualHeight();
+            scoreController.CountWrongStackUp();
             Raise(OnWrongStackUp);
             spawnController.StartNextObstacle();
         }
 
         /// <summary>
-        /// A fragile stone only crashes; any other hit kills the player and is named by what hit.
+        /// A fragile stone only crashes and the next piece comes; any other hit kills the player
+        /// and is named by what hit.
         /// </summary>
         private void ProcessPlayerCollided(Obstacle obstacle)
         {
@@ -161,6 +163,7 @@ namespace BravoVio.StackEyes.Gameplay.Controllers
             {
                 fragileStone.Crash();
                 Raise(OnFragileCrash);
+                spawnController.StartNextObstacle();
                 return;
             }
 

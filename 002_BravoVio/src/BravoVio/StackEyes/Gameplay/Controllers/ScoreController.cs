@@ -1,5 +1,6 @@
 using BravoVio.StackEyes.Gameplay.Common;
 using BravoVio.StackEyes.Gameplay.Game.Stack;
+using H.Internal;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -7,12 +8,15 @@ namespace BravoVio.StackEyes.Gameplay.Controllers
 {
     /// <summary>
     /// Counts the round's score. A stack-up adds the multiplier, which a perfect stack-up raises by
-    /// one and any other sets back to 1; a jump over an obstacle adds one.
+    /// one and any other sets back to 1; a jump over an obstacle adds one. The best score is kept
+    /// in the profile statistics, so it outlives the round and the program.
     /// </summary>
     public class ScoreController : MonoBehaviour, IResettable
     {
         public UnityAction OnScoreUpdated;
         public UnityAction OnHighScoreReached;
+
+        private const string BEST_SCORE = "best_score";
 
         [Header("Dependencies")]
         [SerializeField]
@@ -20,7 +24,7 @@ namespace BravoVio.StackEyes.Gameplay.Controllers
 
         private int score;
         private int multiplier = 1;
-        //the best score of the earlier rounds
+        //the best score of the earlier rounds, as it was when this round began
         private int bestScore;
         private bool highScoreReached;
 
@@ -48,11 +52,11 @@ namespace BravoVio.StackEyes.Gameplay.Controllers
         }
 
         /// <summary>
-        /// Ends the round: its score counts as an earlier round's from now on.
+        /// Begins a round: the saved best, this controller's earlier rounds included, is the one to pass.
         /// </summary>
         public void Reset()
         {
-            bestScore = Mathf.Max(bestScore, score);
+            bestScore = (int)(HInternal.Save.GetProfileStatisticsSave().GetParamIfExist(BEST_SCORE) ?? 0);
             score = 0;
             multiplier = 1;
             highScoreReached = false;
@@ -62,6 +66,14 @@ namespace BravoVio.StackEyes.Gameplay.Controllers
         {
             multiplier = perfect ? multiplier + 1 : 1;
             AddScore(multiplier);
+        }
+
+        /// <summary>
+        /// A wrong stack-up adds nothing and ends the perfect streak.
+        /// </summary>
+        public void CountWrongStackUp()
+        {
+            multiplier = 1;
         }
 
         private void ProcessJumpedOver()
@@ -77,8 +89,14 @@ namespace BravoVio.StackEyes.Gameplay.Controllers
                 OnScoreUpdated();
             }
 
+            if (score <= bestScore)
+            {
+                return;
+            }
+
+            HInternal.Save.GetProfileStatisticsSave().AddEventParam(BEST_SCORE, score);
             //only the first time in a round the best of the earlier rounds is passed
-            if (!highScoreReached && score > bestScore)
+            if (!highScoreReached)
             {
                 highScoreReached = true;
                 if (OnHighScoreReached != null)
