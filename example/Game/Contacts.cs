@@ -4,8 +4,9 @@ using UnityEngine;
 
 namespace StackEyes.Example {
     /// <summary>
-    /// The engine's contact detection for the game scene: boxes around the colliders; a meeting is
-    /// reported once, a parting too, and a body falling onto a solid surface rests on it.
+    /// The engine's contact detection for the game scene: boxes around the colliders, touching
+    /// ones in contact; a meeting is reported once, a parting too, and a body falling onto a solid
+    /// surface rests on it.
     /// </summary>
     public class Contacts {
         private readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
@@ -23,7 +24,7 @@ namespace StackEyes.Example {
         }
 
         private static bool Overlap(Rect a, Rect b) {
-            return a.x < b.x + b.width && b.x < a.x + a.width && a.y < b.y + b.height && b.y < a.y + a.height;
+            return a.x <= b.x + b.width && b.x <= a.x + a.width && a.y <= b.y + b.height && b.y <= a.y + a.height;
         }
 
         /// <summary>Checks the player against every piece and the ground, and dead pieces against the ground.</summary>

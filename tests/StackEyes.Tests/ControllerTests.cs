@@ -248,6 +248,7 @@ namespace StackEyes.Tests {
             Assert.InRange(Index("score "), 0, Index("jumped over an obstacle"));
             int death = Index("player: Dead");
             Assert.Equal("[game] sound SpikyHit_0 volume 0.50 pitch 1.00", lines[death + 1]);
+            Assert.Single(lines, l => l.Contains("DeadPlayerCollision"));
             Assert.DoesNotContain(lines.Skip(death), l => l.Contains("spawned"));
             Assert.StartsWith("[game] round over", lines.Last());
         }
