@@ -21,6 +21,7 @@ public class AdMobAdsService : MonoBehaviour, IAdsService {
     private RewardBasedVideoAd rewardedAd;
     
     private bool isPlaying = false;
+    private bool isRewarded = false;
     /// <summary>
     /// Set only after all three ads have been requested.
     /// </summary>
@@ -134,14 +135,14 @@ public class AdMobAdsService : MonoBehaviour, IAdsService {
     }
 
     private void OnRewardedAdClosed(object sender, System.EventArgs e) {
-        // Both close and reward enqueue a finish. A rewarded view can therefore reach OnAdFinish
-        // twice, once Failed and once Finished, each time requesting a new video. The dispatcher
-        // moves the work onto the main thread.
-        UnityMainThreadDispatcher.Instance().Enqueue(FinishRewardedAd(AdsResult.Failed));
+        // The reward comes before the close, so only the close enqueues a finish: Finished once
+        // rewarded, else Failed. The dispatcher moves the work onto the main thread.
+        UnityMainThreadDispatcher.Instance().Enqueue(FinishRewardedAd(isRewarded ? AdsResult.Finished : AdsResult.Failed));
+        isRewarded = false;
     }
     
     private void OnRewardedAdRewarded(object sender, Reward e) {
-        UnityMainThreadDispatcher.Instance().Enqueue(FinishRewardedAd(AdsResult.Finished));
+        isRewarded = true;
     }
 
     /// <summary>
@@ -175,8 +176,8 @@ public class AdMobAdsService : MonoBehaviour, IAdsService {
     }
     
     /// <summary>
-    /// After close the used interstitial is unhooked and a fresh one is created and loaded for the
-    /// same unit id. A reference comparison with deathAd picks which field is replaced.
+    /// After close the used interstitial is unhooked and destroyed, and a fresh one is created and
+    /// loaded for the same unit id. A reference comparison with deathAd picks which field is replaced.
     /// </summary>
     private IEnumerator OnNonRewardedAdClosed(InterstitialAd adPlacement, string adPlacemenId) {
         isPlaying = false;
@@ -187,6 +188,7 @@ public class AdMobAdsService : MonoBehaviour, IAdsService {
             adPlacement.OnAdClosed -= OnInterstitialAdClosed;
             RequestInterstitialAd(out interstitialAd, adPlacemenId);
         }
+        adPlacement.Destroy();
         // Non-rewarded ads always report Finished.
         OnAdFinish?.Invoke(AdsResult.Finished, AdsProvider);
         yield return null;

@@ -37,6 +37,11 @@ namespace GoogleMobileAds.Api {
             return loaded;
         }
 
+        /// <summary>Releases the ad: it no longer shows.</summary>
+        public void Destroy() {
+            loaded = false;
+        }
+
         public void Show() {
             if (!loaded)
                 return;

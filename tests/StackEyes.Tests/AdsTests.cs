@@ -53,14 +53,14 @@ namespace StackEyes.Tests {
         }
 
         [Fact]
-        public void VideoFinishesOnRewardAndFailsOnClose() {
+        public void RewardedVideoFinishesOnce() {
             Host.Frame();
 
             ads.ShowAd(AdType.Currency);
 
             Assert.False(ads.IsAdReady(AdType.Rewarded));
             Host.Frame();
-            Assert.Equal(new[] { (AdsResult.Finished, "AdMob"), (AdsResult.Failed, "AdMob") }, results);
+            Assert.Equal(new[] { (AdsResult.Finished, "AdMob") }, results);
             Assert.True(ads.IsAdReady(AdType.Rewarded));
         }
     }
