@@ -51,7 +51,7 @@ namespace UnityEngine {
     }
 
     /// <summary>Reads file:// and http(s):// URLs in the background; a coroutine waits on it.</summary>
-    public class WWW : CustomYieldInstruction {
+    public class WWW : CustomYieldInstruction, IDisposable {
         private static readonly HttpClient client = new HttpClient();
         private readonly Task<byte[]> download;
 
@@ -68,6 +68,10 @@ namespace UnityEngine {
                 var texture = new Texture2D(2, 2);
                 return bytes != null && texture.LoadImage(bytes) ? texture : null;
             }
+        }
+
+        /// <summary>Nothing native is held here; the download's memory goes with the object.</summary>
+        public void Dispose() {
         }
     }
 

@@ -104,8 +104,8 @@ namespace H.Common {
 
         /// <summary>
         /// Keeps the higher session count. A Facebook id is never replaced, and an incoming
-        /// Facebook id wins. Unless the current type is online, any non-offline incoming type
-        /// replaces it, e.g. offline merged with online gives online. Fields are assigned directly,
+        /// Facebook id wins. Unless the current type is online, any non-offline, non-empty incoming
+        /// type replaces it, e.g. offline merged with online gives online. Fields are assigned directly,
         /// so merging does not save; eventParams and isGame are left untouched.
         /// </summary>
         public override void MergeSave(AbstractSaveData mergeWith) {
@@ -115,7 +115,7 @@ namespace H.Common {
             if (idType != AnalyticsConst.VALUE_FACEBOOK_ID) {
                 idType = with.IDType == AnalyticsConst.VALUE_FACEBOOK_ID ? AnalyticsConst.VALUE_FACEBOOK_ID : idType;
                 if (idType != AnalyticsConst.VALUE_ONLINE_ID) {
-                    idType = with.IDType != AnalyticsConst.VALUE_OFFLINE_ID ? with.IDType : idType;
+                    idType = with.IDType != AnalyticsConst.VALUE_OFFLINE_ID && !string.IsNullOrEmpty(with.IDType) ? with.IDType : idType;
                 }
             }
         }

@@ -29,7 +29,9 @@ namespace H.Common.Utils {
             }
 
             GetSprite(url, (sprite) => {
-                quickAccessSprites[url] = sprite;
+                // A failed fetch (null) is not kept, so the next call tries again.
+                if (sprite != null)
+                    quickAccessSprites[url] = sprite;
                 onSpriteFetched?.Invoke(sprite);
             }, true);
         }
@@ -43,27 +45,33 @@ namespace H.Common.Utils {
             var filePath = useCache ? PrepareLocalPath(url) : url;
 #if !UNITY_WEBGL || UNITY_EDITOR
             if (useCache && System.IO.File.Exists(filePath)) {
-                WWW localDownloadingProcess = new WWW("file://" + filePath);
+                using WWW localDownloadingProcess = new WWW("file://" + filePath);
                 yield return localDownloadingProcess;
-                if (string.IsNullOrEmpty(localDownloadingProcess.error) && localDownloadingProcess.texture != null) {
-                    Sprite sprite = CreateSpriteFromTexture(localDownloadingProcess.texture);
+                // Each read of texture makes a new texture, so it is read once.
+                Texture2D localTexture = localDownloadingProcess.texture;
+                if (string.IsNullOrEmpty(localDownloadingProcess.error) && localTexture != null) {
+                    Sprite sprite = CreateSpriteFromTexture(localTexture);
                     onSpriteFetched(sprite);
                     yield break;
                 }
             }
 #endif
 
-            WWW downloadingProcess = new WWW(url);
+            using WWW downloadingProcess = new WWW(url);
             yield return downloadingProcess;
-            if (string.IsNullOrEmpty(downloadingProcess.error) && downloadingProcess.texture != null) {
-                Sprite sprite = CreateSpriteFromTexture(downloadingProcess.texture);
+            Texture2D texture = downloadingProcess.texture;
+            if (string.IsNullOrEmpty(downloadingProcess.error) && texture != null) {
+                Sprite sprite = CreateSpriteFromTexture(texture);
                 onSpriteFetched(sprite);
 
 #if !UNITY_WEBGL || UNITY_EDITOR
                 if (useCache) {
-                    SaveTextureInLocalData(downloadingProcess.texture, filePath);
+                    SaveTextureInLocalData(texture, filePath);
                 }
 #endif
+            } else {
+                Debug.LogWarning("Sprite fetch failed: " + url + " " + downloadingProcess.error);
+                onSpriteFetched(null);
             }
         }
         

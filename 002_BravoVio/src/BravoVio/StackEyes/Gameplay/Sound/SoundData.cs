@@ -107,8 +107,8 @@ namespace BravoVio.StackEyes.Gameplay.Sound {
         private AudioClip GetNextRandomClip() {
             if (clips.Length > 0) {
                 // The integer overload of Random.Range excludes its maximum, so the step runs from
-                // 1 to Length - 2 before wrapping. With 4 clips it moves 1 or 2 places.
-                currentClip += Random.Range(1, clips.Length - 1);
+                // 1 to Length - 1 before wrapping. With 4 clips it moves 1, 2 or 3 places.
+                currentClip += Random.Range(1, clips.Length);
                 currentClip %= clips.Length;
                 return clips[currentClip];
             }
@@ -153,7 +153,7 @@ namespace BravoVio.StackEyes.Gameplay.Sound {
 
         private float GetNextRandomPitch() {
             if (pitches.Length > 0) {
-                currentPitch += Random.Range(1, pitches.Length - 1);
+                currentPitch += Random.Range(1, pitches.Length);
                 currentPitch %= pitches.Length;
                 return pitches[currentPitch];
             }

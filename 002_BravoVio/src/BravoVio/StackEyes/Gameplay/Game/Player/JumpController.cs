@@ -293,10 +293,9 @@ namespace BravoVio.StackEyes.Gameplay.Game.Player
             if (State == StateEnum.SoftFlying)
             {
                 //player is flying now and the tap button is released -> change state to free fall or soft fall
-                if (rigidBody.velocity.y > minFreeFallHoldDuration)
+                if (rigidBody.velocity.y > minFreeFallVelocity)
                 {
-                    // This compares velocity to a hold-duration setting, so its effect depends on
-                    // both values being tuned together.
+                    // Still within the free fall speed, so the fall goes on as a free fall.
                     State = StateEnum.FreeFalling;
                 }
                 else
