@@ -99,7 +99,7 @@ namespace StackEyes.Tests {
         public void ClipsAndPitchesFollowTheirOrder() {
             Build();
             var player = (SoundPlayer)typeof(SoundController).GetField("soundPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(scene.Sound);
-            player.GetSound((int)Enumerable.Range(0, 30).First(i => player.GetSound(i).Type == SoundData.SoundTypeEnum.WrongStackUp)).Set("pitchOrder", 1);
+            player.GetSound(Enumerable.Range(0, 30).First(i => player.GetSound(i).Type == SoundData.SoundTypeEnum.WrongStackUp)).Set("pitchOrder", 1);
 
             played.Clear();
             AudioSource.Played += OnPlayed;

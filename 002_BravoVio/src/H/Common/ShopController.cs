@@ -23,8 +23,7 @@ namespace H.Common {
         public long GetCurrency(CurrencyType type) {
             switch (type) {
                 case CurrencyType.Soft:
-                    var gameWallet = HCommon.Save.GetGameWallet();
-                    return gameWallet.GameCurrency;
+                    return HCommon.Save.GetGameWallet().GameCurrency;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(type), type, null);
             }
@@ -103,8 +102,7 @@ namespace H.Common {
         private BaseWallet GetWalletByType(CurrencyType type) {
             switch (type) {
                 case CurrencyType.Soft:
-                    var gameWallet = HCommon.Save.GetGameWallet();
-                    return gameWallet;
+                    return HCommon.Save.GetGameWallet();
             }
             return null;
         }

@@ -86,7 +86,7 @@ namespace H.Common.Utils {
         }
         
         private Sprite CreateSpriteFromTexture(Texture2D texture) {
-            return Sprite.Create(texture, new Rect(0, 0, (float) texture.width, (float) texture.height), new Vector2(0.5f, 0.5f));
+            return Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f));
         }
 
         private void SaveTextureInLocalData(Texture2D texture, string path) {
